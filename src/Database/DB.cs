@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Linq;
 using MySql.Data.MySqlClient;
-using ValmeZo.Logging;
 using static System.Reflection.MethodBase;
 using static System.Reflection.MethodInfo;
 using static ValmeZo.MainWindow;

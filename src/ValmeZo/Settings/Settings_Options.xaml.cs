@@ -157,8 +157,8 @@ namespace ValmeZo.Settings
                     "ATTENTION!\nThis will restart the program!" +
                     "\nAre you sure you know what you are doing?\nOnly click OK if you are absolutely aware.",
                     "WARNING", MessageBoxButton.OKCancel, MessageBoxImage.Warning);
-                Log.Write(Log.Level.Info, "DB.config changed " + DateTime.Now + " by " + StaticData.UserName);
-                Log.Write(Log.Level.Info, "Application restart triggered " + DateTime.Now + " by " + StaticData.UserName);
+                Log.Write(Log.Level.Application, "DB.config changed " + DateTime.Now + " by " + StaticData.UserName);
+                Log.Write(Log.Level.Application, "Application restart triggered " + DateTime.Now + " by " + StaticData.UserName);
                 if (result == MessageBoxResult.Cancel)
                 {
                     return;

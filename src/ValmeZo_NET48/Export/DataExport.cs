@@ -1,5 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
 using System.Windows.Forms;
+using System.Xml;
 
 namespace ValmeZo.Export
 {
@@ -26,6 +30,29 @@ namespace ValmeZo.Export
                 
             }
         } // ende GenerateXmlList
+        /// <summary>
+        /// Writes the QSOs of QSO.QSOCol whose IDs exportList holds to an XML file
+        /// </summary>
+        internal static void WriteXmlFile(string filePath)
+        {
+            using (XmlWriter writer = XmlWriter.Create(filePath, new XmlWriterSettings { Indent = true }))
+            {
+                writer.WriteStartElement("QSOs");
+                foreach (int id in exportList)
+                {
+                    if (QSO.QSOCol.TryGetValue(id, out QSO qso))
+                    {
+                        writer.WriteStartElement("QSO");
+                        foreach (PropertyInfo property in typeof(QSO).GetProperties())
+                        {
+                            writer.WriteElementString(property.Name, Convert.ToString(property.GetValue(qso), CultureInfo.InvariantCulture));
+                        }
+                        writer.WriteEndElement();
+                    }
+                }
+                writer.WriteEndElement();
+            }
+        }
         internal static void ClearXmlList()
         {
             if(exportList != null)
