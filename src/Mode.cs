@@ -28,6 +28,7 @@ namespace ValmeZo
         public static void LoadFromDB()
         {
             ModeCol.Clear();
+            FullModeCol.Clear();
             DB.Connect();
             DB.TableRead("Modes", "*");
             Mode mode;

@@ -899,6 +899,7 @@ namespace ValmeZo
 
                 QSLvia = TxtQSLvia.Text,
                 QSLmanager = TxtQSLmanager.Text,
+                Comment = TxtComment.Text,
 
                 IsContact = RBtnContact.IsChecked == true ? true : false,
                 IsSWL = RBtnSWLreport.IsChecked == true ? true : false,
@@ -1463,7 +1464,7 @@ namespace ValmeZo
                 return;
             }
 
-            string sql = "QSOStart = '" + dateTimeStart.ToString() + "', QSOEnd = '" + dateTimeEnd.ToString() + "', QSOFrequency = " + qsoFrq.ToString("####0.0####", CultureInfo.CreateSpecificCulture("en-US")) + ", QSOBand = '" + EscapeSql(band) + "', QSOMode = '" + EscapeSql(mode) + "', QSOCall = '" + EscapeSql(TxtCallSign.Text) + "', QSOName = '" + EscapeSql(TxtName.Text) + "', QSO_RST_Sent = '" + EscapeSql(TxtRSTsent.Text) + "', QSO_RST_Received = '" + EscapeSql(TxtRSTreceived.Text) + "', QSO_DOK = '" + EscapeSql(TxtDOK.Text) + "', QSO_Distr = '" + EscapeSql(TxtDistrikt.Text) + "', QSO_CQ = '" + qsoCQ.ToString() + "', QSO_ITU = '" + qsoITU.ToString() + "', QSO_IOTA = '" + EscapeSql(TxtIOTA.Text) + "', QSO_SOTA = '" + EscapeSql(TxtSOTA.Text) + "', QSO_Locator = '" + EscapeSql(TxtLocator.Text) + "', QSOState = '" + EscapeSql(TxtState.Text) + "', QSO_QTH = '" + EscapeSql(TxtQTH.Text) + "', QSOCountry = '" + EscapeSql(country) + "', QSO_IsContact = " + qslISS.ToString() + ", QSO_IsSWL = " + swlISS.ToString() + ", QSO_Comment = '" + EscapeSql(TxtComment.Text) + "', QSO_QSLvia = '" + EscapeSql(TxtQSLvia.Text) + "', QSO_QSLManager = '" + EscapeSql(TxtQSLmanager.Text) + "', QSOModifiedBy = '" + EscapeSql(StaticData.UserName) + "', QSOModified = '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "'";
+            string sql = "QSOStart = '" + dateTimeStart.ToString("yyyy-MM-dd HH:mm:ss") + "', QSOEnd = '" + dateTimeEnd.ToString("yyyy-MM-dd HH:mm:ss") + "', QSOFrequency = " + qsoFrq.ToString("####0.0####", CultureInfo.CreateSpecificCulture("en-US")) + ", QSOBand = '" + EscapeSql(band) + "', QSOMode = '" + EscapeSql(mode) + "', QSOCall = '" + EscapeSql(TxtCallSign.Text) + "', QSOName = '" + EscapeSql(TxtName.Text) + "', QSO_RST_Sent = '" + EscapeSql(TxtRSTsent.Text) + "', QSO_RST_Received = '" + EscapeSql(TxtRSTreceived.Text) + "', QSO_DOK = '" + EscapeSql(TxtDOK.Text) + "', QSO_Distr = '" + EscapeSql(TxtDistrikt.Text) + "', QSO_CQ = '" + qsoCQ.ToString() + "', QSO_ITU = '" + qsoITU.ToString() + "', QSO_IOTA = '" + EscapeSql(TxtIOTA.Text) + "', QSO_SOTA = '" + EscapeSql(TxtSOTA.Text) + "', QSO_Locator = '" + EscapeSql(TxtLocator.Text) + "', QSOState = '" + EscapeSql(TxtState.Text) + "', QSO_QTH = '" + EscapeSql(TxtQTH.Text) + "', QSOCountry = '" + EscapeSql(country) + "', QSO_IsContact = " + qslISS.ToString() + ", QSO_IsSWL = " + swlISS.ToString() + ", QSO_Comment = '" + EscapeSql(TxtComment.Text) + "', QSO_QSLvia = '" + EscapeSql(TxtQSLvia.Text) + "', QSO_QSLManager = '" + EscapeSql(TxtQSLmanager.Text) + "', QSOModifiedBy = '" + EscapeSql(StaticData.UserName) + "', QSOModified = '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "'";
 
             if (!gotError)
             {
@@ -3058,6 +3059,7 @@ namespace ValmeZo
             await GetDXCCdata.ProcessDXCCrawData();
             StbInfo2.Content = "Updating DXCC database...";
             GetDXCCdata.updateDXCCdatabase();
+            StaticData.dxccSettingsChanged = true;
             StbInfo2.Content = "DXCC update finished.";
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -174,6 +175,7 @@ namespace ValmeZo
                     }
                 }
 
+                notFound = !anyData;
                 if (anyData)
                 {
                     updateNewDXCC(dxccEntity.Key);
@@ -181,7 +183,7 @@ namespace ValmeZo
                 }
                 else if (notFound)
                 {
-                    insertNewDXCC();
+                    insertNewDXCC(dxccEntity.Key);
                     notFound = false;
                 }
             }
@@ -201,7 +203,7 @@ namespace ValmeZo
             newDataValues = newDataValues + ",DXCC_CQ='" + EscapeSql(newDXCCdic[prefix].DXCC_CQ) + "'";
             newDataValues = newDataValues + ",DXCC_Code='" + EscapeSql(newDXCCdic[prefix].DXCC_Code) + "'";
             newDataValues = newDataValues + ",DXCC_ModifiedBy='" + EscapeSql(newDXCCdic[prefix].DXCC_ModifiedBy) + "'";
-            newDataValues = newDataValues + ",DXCC_Modified='" + newDXCCdic[prefix].DXCC_Modified.ToString() + "'";
+            newDataValues = newDataValues + ",DXCC_Modified='" + newDXCCdic[prefix].DXCC_Modified.ToString("yyyy-MM-dd HH:mm:ss") + "'";
 
             try
             {
@@ -213,7 +215,7 @@ namespace ValmeZo
             }
         }
 
-        internal static void insertNewDXCC()
+        internal static void insertNewDXCC(string prefix)
         {
             DB.CloseCon();
 
@@ -230,7 +232,7 @@ namespace ValmeZo
             columnsValues = columnsValues + ", DXCC_ModifiedBy";
             columnsValues = columnsValues + ", DXCC_Modified";
 
-            foreach (KeyValuePair<string, DXCC> dxccEntity in newDXCCdic)
+            foreach (KeyValuePair<string, DXCC> dxccEntity in newDXCCdic.Where(x => x.Key == prefix))
             {
                 string dataValues = string.Empty;
 
@@ -244,7 +246,7 @@ namespace ValmeZo
                 dataValues = dataValues + ", '" + EscapeSql(dxccEntity.Value.DXCC_CQ) + "'";
                 dataValues = dataValues + ", '" + EscapeSql(dxccEntity.Value.DXCC_Code) + "'";
                 dataValues = dataValues + ", '" + EscapeSql(dxccEntity.Value.DXCC_ModifiedBy) + "'";
-                dataValues = dataValues + ", '" + dxccEntity.Value.DXCC_Modified.ToString() + "'";
+                dataValues = dataValues + ", '" + dxccEntity.Value.DXCC_Modified.ToString("yyyy-MM-dd HH:mm:ss") + "'";
 
                 try
                 {

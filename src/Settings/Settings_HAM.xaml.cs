@@ -32,6 +32,7 @@ namespace ValmeZo.Settings
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            BandHandler.LoadFromDB();
             foreach (var band in BandHandler.FullBandCol)
             {
                 CmbSetBand.Items.Add(band.Value.BandName.ToString());
@@ -210,7 +211,7 @@ namespace ValmeZo.Settings
                 DB.CloseCon();
                 logShortText = "Mode DB ID " + dbUpdateID.ToString() + "(" + TxtSetModeName.Text + ") changed by " + StaticData.UserName + ".";
                 Log.Write(Log.Level.Log, logShortText);
-                StaticData.bandSettingsChanged = true;
+                StaticData.modeSettingsChanged = true;
             }
             catch (System.Exception ex)
             {
