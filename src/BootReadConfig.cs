@@ -12,6 +12,7 @@ namespace ValmeZo
 
         internal static void GetData()
         {
+            latestVersion = string.Empty;
             foreach (string line in File.ReadAllLines(StaticData.DBconfigFile))
             {
                 int separator = line.IndexOf('=');
@@ -58,7 +59,14 @@ namespace ValmeZo
                 StaticData.accdbName = Path.GetFileName(StaticData.dataSourceString);
             }
             StaticData.accdbBackupFile = "Backup_" + DateTime.Now.ToString("yyyy-MM-dd_HHmmss") + "_" + StaticData.accdbName;
+            SetProviderString();
+        }
 
+        /// <summary>
+        /// Sets the provider of the database type
+        /// </summary>
+        internal static void SetProviderString()
+        {
             switch (StaticData.DBType)
             {
                 case "MSAccess":

@@ -111,15 +111,7 @@ namespace ValmeZo.Settings
                 }
             }
 
-            switch (StaticData.DBType)
-            {
-                case "MSAccess":
-                    StaticData.providerString = "Microsoft.ACE.OLEDB.12.0;";
-                    break;
-                case "MySQL":
-                    StaticData.providerString = "SQLOLEDB;";
-                    break;
-            }
+            BootReadConfig.SetProviderString();
         }
 
         private void BtnSettingsDatabaseLocationBrowser_Click(object sender, RoutedEventArgs e)
