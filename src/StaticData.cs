@@ -80,8 +80,8 @@ namespace ValmeZo
         internal static string GetDXCCinfoFrom = "https://github.com/example-user/cqrlog/blob/master/ctyfiles/Country.tab";
         internal static char GetDXCCinfoSplitCharacter = '|';        
 
-        internal static string WebRXurl = string.Empty;
-        internal static string APRSportal = string.Empty;        
+        internal static string WebRXurl = "http://websdr.org/";
+        internal static string APRSportal = "https://aprs.fi/";        
 
         public static int startCount = 1;
         public static string availableProgramVersion = programVersion;

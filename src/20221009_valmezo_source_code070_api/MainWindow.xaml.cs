@@ -2575,14 +2575,14 @@ namespace ValmeZo
                                         DateTime parsedQsoDate = DateTime.ParseExact(qsokeysAndValues[j].ToString(), "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
                                         string qsoDateFromHam = parsedQsoDate.ToString("dd.MM.yyyy", System.Globalization.CultureInfo.InvariantCulture);
                                         qsoDate = qsoDateFromHam.ToString();
-                                        if (DateTime.TryParse(qsoDateFromHam, out DateTime tempQsoDate))
+                                        if (DateTime.TryParseExact(qsoDateFromHam, "dd.MM.yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime tempQsoDate))
                                         {
                                             adifQSO.Created = tempQsoDate;
                                         }
                                         break;
                                     case "TIME_ON":
                                         time_on = qsokeysAndValues[j];
-                                        if (DateTime.TryParse(qsoDate + " " + time_on.Substring(0, 2) + ":" + time_on.Substring(2, 2), out DateTime tempDateTime))
+                                        if (DateTime.TryParseExact(qsoDate + " " + time_on.Substring(0, 2) + ":" + time_on.Substring(2, 2), "dd.MM.yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime tempDateTime))
                                         {
                                             adifQSO.Start = tempDateTime;
                                         }
@@ -2590,7 +2590,7 @@ namespace ValmeZo
                                     case "TIME_OFF":
                                         hasTimeOff = true;
                                         time_off = qsokeysAndValues[j];
-                                        if (DateTime.TryParse(qsoDate + " " + time_off.Substring(0, 2) + ":" + time_off.Substring(2, 2), out DateTime tempDateTime2))
+                                        if (DateTime.TryParseExact(qsoDate + " " + time_off.Substring(0, 2) + ":" + time_off.Substring(2, 2), "dd.MM.yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime tempDateTime2))
                                         {
                                             adifQSO.End = tempDateTime2;
                                         }
@@ -2602,7 +2602,7 @@ namespace ValmeZo
                                         adifQSO.Mode = qsokeysAndValues[j];
                                         break;
                                     case "FREQ":
-                                        if (double.TryParse(qsokeysAndValues[j], out double adifQSOfreq))
+                                        if (double.TryParse(qsokeysAndValues[j], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double adifQSOfreq))
                                         {
                                             adifQSO.Frequency = adifQSOfreq;
                                         }

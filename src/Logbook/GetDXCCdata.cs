@@ -187,6 +187,7 @@ namespace ValmeZo
                     notFound = false;
                 }
             }
+            DB.CloseCon();
         }
 
         internal static void updateNewDXCC(string prefix)

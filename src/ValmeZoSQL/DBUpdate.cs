@@ -291,8 +291,8 @@ namespace ValmeZo
                 else if (StaticData.DBType == "MySQL")
                 {
                     reqColumns.Add("QSO_Distr", " VARCHAR(10)");
-                    reqColumns.Add("QSO_CQ", " SMALLINT");
-                    reqColumns.Add("QSO_ITU", " SMALLINT");
+                    reqColumns.Add("QSO_CQ", " SMALLINT DEFAULT 0");
+                    reqColumns.Add("QSO_ITU", " SMALLINT DEFAULT 0");
                     reqColumns.Add("QSO_IOTA", " VARCHAR(50)");
                     reqColumns.Add("QSO_SOTA", " VARCHAR(50)");
                 }
