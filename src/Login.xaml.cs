@@ -143,7 +143,6 @@ namespace ValmeZo
 
         private void TxtUserName_TextChanged(object sender, TextChangedEventArgs e)
         {
-            pwCount = 0;
             DB.UserLogin.Clear();
             DB.GetUserData();
         }
@@ -212,6 +211,14 @@ namespace ValmeZo
         private void ChkIgnoreUserLogin_Click(object sender, RoutedEventArgs e)
         {
             string logText = string.Empty;
+            if (ChkIgnoreUserLogin.IsChecked == true && !StaticData.ignoreUserLogin)
+            {
+                // nobody is logged in yet: only an administrator may disable the credentials, in Settings / Users
+                ChkIgnoreUserLogin.IsChecked = false;
+                MessageBox.Show("Only an administrator can disable the user credentials, in Settings / Users.",
+                    "Not allowed", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             if (ChkIgnoreUserLogin.IsChecked == true)
             {
                 StBLoginStatusMessage.Content = "     **** You disabled the user credentials. Use at your own risk! ****";

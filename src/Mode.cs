@@ -45,6 +45,7 @@ namespace ValmeZo
                         "Error reading database (" + errNum + ")",
                         MessageBoxButton.OK, MessageBoxImage.Error);
                     Log.Write(Log.Level.Error, ex.Message, ex.ToString());
+                    return;
                 };
                 while (DB.reader.Read())
                 {
@@ -88,6 +89,7 @@ namespace ValmeZo
                         "Error reading database (" + errNum + ")",
                         MessageBoxButton.OK, MessageBoxImage.Error);
                     Log.Write(Log.Level.Error, ex.Message, ex.ToString());
+                    return;
                 };
                 while (DB.mySQLreader.Read())
                 {

@@ -642,10 +642,13 @@ internal static class DB
                   System.Windows.MessageBoxButton.OK,
                   System.Windows.MessageBoxImage.Hand);
                 CloseReader();
+                CloseCon();
+                return;
             }
 
             while (reader.Read())
             {
+                q = new();
                 if (reader["ID"] != DBNull.Value)
                 {
                     q.DbId = Convert.ToInt64(reader["ID"]);
@@ -719,21 +722,24 @@ internal static class DB
                   System.Windows.MessageBoxButton.OK,
                   System.Windows.MessageBoxImage.Hand);
                 CloseReader();
+                CloseCon();
+                return;
             }
 
             while (mySQLreader.Read())
             {
+                q = new();
                 q.DbId = Convert.ToInt64(mySQLreader["ID"]);
 
                 q.Call = Convert.ToString(mySQLreader["QSOCall"]);
 
-                q.Start = Convert.ToDateTime(mySQLreader["QSOStart"]);
+                q.Start = mySQLreader["QSOStart"] != DBNull.Value ? Convert.ToDateTime(mySQLreader["QSOStart"]) : DateTime.MinValue;
 
                 q.Band = Convert.ToString(mySQLreader["QSOBand"]);
 
                 q.Mode = Convert.ToString(mySQLreader["QSOMode"]);
 
-                q.Frequency = Convert.ToDouble(mySQLreader["QSOFrequency"]);
+                q.Frequency = mySQLreader["QSOFrequency"] != DBNull.Value ? Convert.ToDouble(mySQLreader["QSOFrequency"]) : 0;
 
                 QSOshortList.Add(q.DbId, q);
             }
@@ -767,6 +773,7 @@ internal static class DB
                   System.Windows.MessageBoxButton.OK,
                   System.Windows.MessageBoxImage.Hand);
                 Log.Write(Log.Level.Error, ex.Message, ex.ToString());
+                return;
             }
 
             while (reader.Read())
@@ -1051,7 +1058,7 @@ internal static class DB
                     }
                     else
                     {
-                        continue;
+                        qsoCq = 0;
                     }
 
                     int qsoItu;
@@ -1061,7 +1068,7 @@ internal static class DB
                     }
                     else
                     {
-                        continue;
+                        qsoItu = 0;
                     }
 
                     QSO q = new(counter, dbId, qCreated, qCreatedBy,
@@ -1105,6 +1112,7 @@ internal static class DB
                   System.Windows.MessageBoxButton.OK,
                   System.Windows.MessageBoxImage.Hand);
                 Log.Write(Log.Level.Error, ex.Message, ex.ToString());
+                return;
             }
 
             while (mySQLreader.Read())
@@ -1389,7 +1397,7 @@ internal static class DB
                     }
                     else
                     {
-                        continue;
+                        qsoCq = 0;
                     }
 
                     int qsoItu;
@@ -1399,7 +1407,7 @@ internal static class DB
                     }
                     else
                     {
-                        continue;
+                        qsoItu = 0;
                     }
 
                     QSO q = new(counter, dbId, qCreated, qCreatedBy,

@@ -27,6 +27,7 @@ namespace ValmeZo
                     string errorNumber = "#Mode001";
                     MessageBox.Show(e.Message + DB.errorMessagePleaseContactSupport + errorNumber, "Error reading database (" + errorNumber + ")", MessageBoxButton.OK, MessageBoxImage.Error);
                     Log.Write(Log.Level.Error, e.Message, e.ToString());
+                    return;
                 }
                 while (DB.reader.Read())
                 {
@@ -144,6 +145,7 @@ namespace ValmeZo
                     string errorNumber = "#Mode003";
                     MessageBox.Show(e.Message + DB.errorMessagePleaseContactSupport + errorNumber, "Error reading database (" + errorNumber + ")", MessageBoxButton.OK, MessageBoxImage.Error);
                     Log.Write(Log.Level.Error, e.Message, e.ToString());
+                    return;
                 }
                 while (DB.mySQLreader.Read())
                 {

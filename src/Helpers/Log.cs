@@ -57,8 +57,8 @@ namespace ValmeZo
 
         public static bool Write(Level level, string shortText, string longText, string optionalText)
         {
-            string columns = "LogDate, LogUser, LogTextShort, LogLevelText";
-            string values = "'" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + EscapeSql(StaticData.UserName) + "','" + EscapeSql(shortText) + "','" + EscapeSql(longText) + "','" + EscapeSql(optionalText) + "','" + level.ToString() + "'";
+            string columns = "LogDate, LogUser, LogTextShort, LogTextLong, LogLevelText";
+            string values = "'" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + EscapeSql(StaticData.UserName) + "','" + EscapeSql(shortText + ": " + longText) + "','" + EscapeSql(optionalText) + "','" + level.ToString() + "'";
             try
             {
                 DB.CloseCon();

@@ -122,6 +122,7 @@ namespace ValmeZo
                         string errorNumber = "#DXCCupdate001";
                         MessageBox.Show(e.Message + DB.errorMessagePleaseContactSupport + errorNumber, "Error reading database (" + errorNumber + ")", MessageBoxButton.OK, MessageBoxImage.Error);
                         Log.Write(Log.Level.Error, e.Message, e.ToString());
+                        return;
                     }
                     while (DB.reader.Read())
                     {
@@ -154,6 +155,7 @@ namespace ValmeZo
                         string errorNumber = "#DXCCupdate002";
                         MessageBox.Show(e.Message + DB.errorMessagePleaseContactSupport + errorNumber, "Error reading database (" + errorNumber + ")", MessageBoxButton.OK, MessageBoxImage.Error);
                         Log.Write(Log.Level.Error, e.Message, e.ToString());
+                        return;
                     }
                     while (DB.mySQLreader.Read())
                     {

@@ -408,12 +408,11 @@ namespace ValmeZo.Settings
             try
             {
                 DB.DataInsert("MyCallSign", col_a, val_o);
-                errorFree = false;
+                errorFree = MainWindow.gotError;
             }
             catch (Exception)
             {
                 errorFree = true;
-                throw;
             }
             if (!errorFree)
             {                

@@ -6,10 +6,10 @@ namespace ValmeZo
 {
     static class DBMySQL
     {
-        static MySqlConnection mySQLcon = new MySqlConnection();
-        static MySqlCommand mySQLcmd = new MySqlCommand();
         static string connectionString = "Server=\"" + StaticData.mySQLdbServer + "\";Port= " + StaticData.mySQLdbServerPort + ";Database=\"" +
         StaticData.mySQLdbName + "\";Uid=\"" + StaticData.dbUserName + "\";Pwd=\"" + StaticData.dbUserPw + "\";SslMode=Preferred;";
+        static MySqlConnection mySQLcon = new MySqlConnection(connectionString);
+        static MySqlCommand mySQLcmd = new MySqlCommand();
 
         public static void DoConn()
         {
@@ -32,6 +32,8 @@ namespace ValmeZo
                         catch (Exception e)
                         {
                             MessageBox.Show(e.ToString(), System.Reflection.MethodBase.GetCurrentMethod().ToString());
+                            MainWindow.gotError = true;
+                            return;
                         }
                     }
                 }
@@ -51,6 +53,7 @@ namespace ValmeZo
             try
             {
                 //Building Connection
+                mySQLcon.Close();
                 mySQLcon.Open();
                 mySQLcmd.CommandText = "SELECT " + selectPattern + " FROM " + tableName + " ORDER BY " + sortingOrder + " LIMIT " + howManyLines.ToString();
             }
@@ -65,6 +68,7 @@ namespace ValmeZo
             try
             {
                 //Building Connection
+                mySQLcon.Close();
                 mySQLcon.Open();
                 mySQLcmd.CommandText = "SELECT " + selectPattern + " FROM " + tableName + " WHERE " + condition + " ORDER BY " + sortingOrder + " LIMIT " + results.ToString();
             }
@@ -80,6 +84,7 @@ namespace ValmeZo
             {
                 //Building Connection
 
+                mySQLcon.Close();
                 mySQLcon.Open();
                 mySQLcmd.CommandText = "SELECT " + selectPattern + " FROM " + tableName;
             }
@@ -94,6 +99,7 @@ namespace ValmeZo
             try
             {
                 //Building Connection
+                mySQLcon.Close();
                 mySQLcon.Open();
                 mySQLcmd.CommandText = "SELECT " + selectPattern + " FROM " + tableName + " WHERE " + conditions;
             }
@@ -108,6 +114,7 @@ namespace ValmeZo
             try
             {
                 //Building Connection
+                mySQLcon.Close();
                 mySQLcon.Open();
                 mySQLcmd.CommandText = "SELECT " + selectPattern + " FROM " + tableName + " WHERE " + conditions + " LIMIT " + topX.ToString();
             }
@@ -122,6 +129,7 @@ namespace ValmeZo
             try
             {
                 //Building Connection
+                mySQLcon.Close();
                 mySQLcon.Open();
                 mySQLcmd.CommandText = "SELECT " + selectPattern + " FROM " + tableName + " LIMIT " + topX.ToString();
             }

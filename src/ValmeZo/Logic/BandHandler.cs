@@ -39,6 +39,7 @@ namespace ValmeZo
 					string errorCode = "#Band001";
 					MessageBox.Show(CS1002ex.Message + DB.errorMessagePleaseContactSupport + errorCode, "Error reading database (" + errorCode + ")", MessageBoxButton.OK, MessageBoxImage.Error);
 					Log.Write(Log.Level.Error, CS1002ex.Message, CS1002ex.ToString());
+					return;
 				}
 				while (DB.reader.Read())
 				{
@@ -100,6 +101,7 @@ namespace ValmeZo
 					string errorCode = "#Band003";
 					MessageBox.Show(CS1002ex.Message + DB.errorMessagePleaseContactSupport + errorCode, "Error reading database (" + errorCode + ")", MessageBoxButton.OK, MessageBoxImage.Error);
 					Log.Write(Log.Level.Error, CS1002ex.Message, CS1002ex.ToString());
+					return;
 				}
 				while (DB.mySQLreader.Read())
 				{

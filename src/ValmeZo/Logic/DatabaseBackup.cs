@@ -37,7 +37,8 @@ namespace ValmeZo
 			};
 			p.StartInfo = si;
 			p.Start();
-			string log = "ACCDB Backup created before updating database to V" + StaticData.RequiredDBversion.ToString() + ": " + newFilename + " / " + DateTime.Now.ToString();
+			p.WaitForExit();
+			string log = (p.ExitCode == 0 ? "ACCDB Backup created" : "ACCDB Backup FAILED") + " before updating database to V" + StaticData.RequiredDBversion.ToString() + ": " + newFilename + " / " + DateTime.Now.ToString();
 			Log.Write(Log.Level.Application, log);
 		}
 

@@ -440,6 +440,13 @@ namespace ValmeZo.Settings
 
         private void BtnChangePw_Click(object sender, RoutedEventArgs e)
         {
+            if (StaticData.UserRole != "Admin" && CmbUserChangePWList.SelectedIndex != -1
+                && CmbUserChangePWList.SelectedItem.ToString() != StaticData.UserName)
+            {
+                MessageBox.Show("You can only change your own password.", "Not allowed",
+                    MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             if (!canChangePW || !ConfirmChangePassword())
             {
                 return;
@@ -517,6 +524,13 @@ namespace ValmeZo.Settings
 
         private void ChkIgnoreUserLogin_Click(object sender, RoutedEventArgs e)
         {
+            if (ChkIgnoreUserLogin.IsChecked == true && StaticData.UserRole != "Admin")
+            {
+                ChkIgnoreUserLogin.IsChecked = false;
+                MessageBox.Show("Only an administrator can disable the user credentials.", "Not allowed",
+                    MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             if (ChkIgnoreUserLogin.IsChecked == true)
             {
                 StaticData.ignoreUserLogin = true ;
