@@ -827,14 +827,16 @@ namespace ValmeZo
             DateTime dateTimeStart;
             DateTime dateTimeEnd;
 
-            if (DateTime.TryParse(TxtQSODate.Text, out DateTime contactDate))
+            if (DateTime.TryParse(TxtQSODate.Text, out DateTime contactDate)
+                && DateTime.TryParse(contactDate.ToShortDateString() + " " + TxtQSOStartDateTime.Text, out _)
+                && DateTime.TryParse(contactDate.ToShortDateString() + " " + TxtQSOEndDateTime.Text, out _))
             {
                 dateTimeStart = Convert.ToDateTime(contactDate.ToShortDateString() + " " + TxtQSOStartDateTime.Text);
                 dateTimeEnd = Convert.ToDateTime(contactDate.ToShortDateString() + " " + TxtQSOEndDateTime.Text);
             }
             else
             {
-                MessageBox.Show("Incorrect date format in QSO date box!", "Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show("Incorrect date/time formats in QSO date box!", "Error", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
@@ -1355,7 +1357,7 @@ namespace ValmeZo
                 gotError = true;
                 dateTimesConverted = false;
             }
-            if (DateTime.TryParse(TxtQSOEndDateTime.Text, out _))
+            if (dateTimesConverted && DateTime.TryParse(TxtQSOEndDateTime.Text, out _))
             {
                 gotError = false;
                 dateTimesConverted = true;
@@ -1438,6 +1440,7 @@ namespace ValmeZo
                     if (System.Windows.MessageBox.Show("Your had not selected a band for this QSO.\nValmeZo found one for you - if you want to edit the QSO and keep it klick 'yes'.", "ValmeZo AI has stepped in :)", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                     {
                         FindBandByFrequency();
+                        band = CmbBand.SelectedIndex != -1 ? CmbBand.SelectedValue.ToString() : band;
                     }
                 }
             }
@@ -1829,7 +1832,7 @@ namespace ValmeZo
         }
         private void TxtQSODate_LostFocus(object sender, RoutedEventArgs e)
         {
-            if ((TxtQSODate.Text.Contains(".") == false) && (TxtQSODate.Text.Length <= 8) && (string.IsNullOrEmpty(TxtQSODate.Text) == false))
+            if ((TxtQSODate.Text.Contains(".") == false) && (TxtQSODate.Text.Length <= 8) && (TxtQSODate.Text.Length >= 4))
             {
                 string[] qsodateStr = { TxtQSODate.Text };
                 string year = string.Empty;
@@ -2942,7 +2945,7 @@ namespace ValmeZo
         #region XYZ Show selected QSO
         private void CtxViewQSO_Click(object sender, RoutedEventArgs e)
         {
-            DataGridCell cell = GrdListGridView.Columns[0].GetCellContent(GrdListGridView.SelectedItem).Parent as DataGridCell;
+            DataGridCell cell = GrdListGridView.Columns[0].GetCellContent(GrdListGridView.SelectedItem)?.Parent as DataGridCell;
 
             if (GrdListGridView.Columns[0].GetCellContent(GrdListGridView.SelectedItem) != null)
             {

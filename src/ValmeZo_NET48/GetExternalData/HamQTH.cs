@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
@@ -15,7 +16,7 @@ namespace ValmeZo.GetExternalData
         public static ArrayList infolist = new ArrayList();
         public static Dictionary<string, string> HamQTHdata = new Dictionary<string, string>();
 
-        public static void GetSessionID(string OwnCallSign, string OwnPasssword)
+        public static Thread GetSessionID(string OwnCallSign, string OwnPasssword)
         {
             string url = "https://www.hamqth.com/xml.php?u=" + OwnCallSign + "&p=" + OwnPasssword;
             
@@ -25,42 +26,50 @@ namespace ValmeZo.GetExternalData
             {
                 Thread.CurrentThread.IsBackground = true;
 
-                using (XmlTextReader sessionIdReader = new XmlTextReader(url))
+                try
                 {
-                    sessionIdReader.DtdProcessing = DtdProcessing.Ignore;
-
-                    while (sessionIdReader.Read())
+                    using (XmlTextReader sessionIdReader = new XmlTextReader(url))
                     {
-                        switch (sessionIdReader.NodeType)
-                        {
-                            case XmlNodeType.Element:
-                                if (sessionIdReader.Name == "session_id")
-                                {
-                                    error = false;
-                                }
-                                else
-                                {
-                                    error = true;
-                                }
-                                break;
-                            case XmlNodeType.Text:
-                                if (error)
-                                {
-                                    MessageBox.Show(sessionIdReader.Value.ToString(), "Not found!",
-                                    MessageBoxButton.OK, MessageBoxImage.Information);
-                                }
+                        sessionIdReader.DtdProcessing = DtdProcessing.Ignore;
 
-                                else
-                                {
-                                    StaticData.hamQTHsessionID = sessionIdReader.Value;
-                                }
-                                break;
+                        while (sessionIdReader.Read())
+                        {
+                            switch (sessionIdReader.NodeType)
+                            {
+                                case XmlNodeType.Element:
+                                    if (sessionIdReader.Name == "session_id")
+                                    {
+                                        error = false;
+                                    }
+                                    else
+                                    {
+                                        error = true;
+                                    }
+                                    break;
+                                case XmlNodeType.Text:
+                                    if (error)
+                                    {
+                                        MessageBox.Show(sessionIdReader.Value.ToString(), "Not found!",
+                                        MessageBoxButton.OK, MessageBoxImage.Information);
+                                    }
+
+                                    else
+                                    {
+                                        StaticData.hamQTHsessionID = sessionIdReader.Value;
+                                    }
+                                    break;
+                            }
                         }
                     }
+                }
+                catch (Exception)
+                {
+                    StaticData.hamQTHsessionID = "ERROR";
                 }
                 return;
             }));
             tdGetSessionID.Start();
+            return tdGetSessionID;
         }
 
         public static void DXCC_Search(string s_call)
@@ -68,6 +77,7 @@ namespace ValmeZo.GetExternalData
             string element = string.Empty;
 
             url = "https://www.hamqth.com/dxcc.php?callsign=" + s_call;
+            HamQTHdata.Clear();
             using (XmlTextReader xmlReader = new XmlTextReader(url))
             {
                 xmlReader.DtdProcessing = DtdProcessing.Ignore;
@@ -92,10 +102,7 @@ namespace ValmeZo.GetExternalData
                             }
                             break;
                         case XmlNodeType.Text:
-                            if (!HamQTHdata.ContainsValue(xmlReader.Value))
-                            {
-                                HamQTHdata[element] = xmlReader.Value.ToString();
-                            }
+                            HamQTHdata[element] = xmlReader.Value.ToString();
                             break;
                     }
                 }
@@ -110,37 +117,45 @@ namespace ValmeZo.GetExternalData
             {
                 if (string.IsNullOrEmpty(sessionID) || sessionID == "ERROR")
                 {
-                    GetSessionID(owncall, ownpw);
+                    GetSessionID(owncall, ownpw).Join();
+                    sessionID = StaticData.hamQTHsessionID;
                 }
 
                 url = "https://www.hamqth.com/xml.php?id=" + sessionID
                                     + "&callsign=" + s_call
                                     + "&prg=HamCallSearch";
                 HamQTHdata.Clear();
-                using (XmlTextReader xmlReader = new XmlTextReader(url))
+                try
                 {
-                    xmlReader.DtdProcessing = DtdProcessing.Ignore;
-
-                    while (xmlReader.Read())
+                    using (XmlTextReader xmlReader = new XmlTextReader(url))
                     {
-                        switch (xmlReader.NodeType)
+                        xmlReader.DtdProcessing = DtdProcessing.Ignore;
+
+                        while (xmlReader.Read())
                         {
-                            case XmlNodeType.Element:
-                                // test for error-tag => call not found
-                                if (xmlReader.Name == "error")
-                                {
-                                    HamQTHdata.Add("Error", "Call not found");
-                                }
-                                else
-                                {
-                                    element = xmlReader.Name;
-                                }
-                                break;
-                            case XmlNodeType.Text:
-                                HamQTHdata.Add(element, xmlReader.Value.ToString());
-                                break;
+                            switch (xmlReader.NodeType)
+                            {
+                                case XmlNodeType.Element:
+                                    // test for error-tag => call not found
+                                    if (xmlReader.Name == "error")
+                                    {
+                                        HamQTHdata.Add("Error", "Call not found");
+                                    }
+                                    else
+                                    {
+                                        element = xmlReader.Name;
+                                    }
+                                    break;
+                                case XmlNodeType.Text:
+                                    HamQTHdata.Add(element, xmlReader.Value.ToString());
+                                    break;
+                            }
                         }
                     }
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, "HamQTH error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             } else
                 MessageBox.Show("Please enter your callsign and password for HamQTH in 'settings' if you want to use the detailed call search",
