@@ -148,7 +148,7 @@ namespace ValmeZo
             }
         }
         #endregion
-        #region XYZ LoadBands ... tbd
+        #region LoadBands
         private void LoadBands()
         {
             BandHandler.LoadFromDB();
@@ -234,7 +234,7 @@ namespace ValmeZo
         }
         #endregion
 
-        #region XYZ_Menu
+        #region Menu
         private void MnuAbout_Click(object sender, RoutedEventArgs e)
         {
             About about = new About();
@@ -319,7 +319,7 @@ namespace ValmeZo
             return escaped;
         }
         #endregion
-        #region XYZ list / search
+        #region list / search
         #region TabListQSOs
         private void TabListQSOs_Loaded(object sender, RoutedEventArgs e)
         {
@@ -808,7 +808,7 @@ namespace ValmeZo
         }
         #endregion
         #endregion
-        #region XYZ NEW
+        #region NEW
         private void BtnAddQSO_Click(object sender, RoutedEventArgs e)
         {
             if (CheckCallSignError())
@@ -909,13 +909,13 @@ namespace ValmeZo
                 Distrikt = TxtDistrikt.Text,
             };
 
-            if (int.TryParse(TxtCQ.Text, out int resulCQ))
+            if (int.TryParse(TxtCQ.Text, out int resultCQ))
             {
-                newQSO.CQ = resulCQ;
+                newQSO.CQ = resultCQ;
             }
-            if (int.TryParse(TxtITU.Text, out int resulITU))
+            if (int.TryParse(TxtITU.Text, out int resultITU))
             {
-                newQSO.ITU = resulITU;
+                newQSO.ITU = resultITU;
             }
 
             newQSO.IOTA = TxtIOTA.Text;
@@ -1013,14 +1013,12 @@ namespace ValmeZo
                 if (string.IsNullOrEmpty(keys))
                 {
                     keys = item.Key;
-                    bool par = item.Value;
-                    values = par.ToString();
+                    values = item.Value.ToString();
                 }
                 else
                 {
                     keys = keys + ", " + item.Key;
-                    bool par = item.Value;
-                    values = values + ", " + par.ToString();
+                    values = values + ", " + item.Value.ToString();
                 }
             }
             string logQsoString = "Call: " + newQSO.Call + " on " + newQSO.Start.ToString();
@@ -1072,7 +1070,7 @@ namespace ValmeZo
         }
 
         #endregion
-        #region XYZ Apply changes
+        #region Apply changes
         private void TabQSO_GotFocus(object sender, RoutedEventArgs e)
         {
             StbInfo.Content = string.Empty;
@@ -1368,15 +1366,15 @@ namespace ValmeZo
                 dateTimesConverted = false;
             }
 
-            bool qslISS = false;
-            bool swlISS = false;
+            bool isContact = false;
+            bool isSWL = false;
             if (RBtnContact.IsChecked == true)
             {
-                qslISS = true;
+                isContact = true;
             }
             else if (RBtnSWLreport.IsChecked == true)
             {
-                swlISS = true;
+                isSWL = true;
             }
 
             if (string.IsNullOrEmpty(TxtQSOStartDateTime.Text))
@@ -1446,9 +1444,9 @@ namespace ValmeZo
             }
 
             int qsoCQ;
-            if (int.TryParse(TxtCQ.Text, out int resulCQ))
+            if (int.TryParse(TxtCQ.Text, out int resultCQ))
             {
-                qsoCQ = resulCQ;
+                qsoCQ = resultCQ;
             }
             else
             {
@@ -1457,9 +1455,9 @@ namespace ValmeZo
             }
 
             int qsoITU;
-            if (int.TryParse(TxtITU.Text, out int resulITU))
+            if (int.TryParse(TxtITU.Text, out int resultITU))
             {
-                qsoITU = resulITU;
+                qsoITU = resultITU;
             }
             else
             {
@@ -1467,7 +1465,7 @@ namespace ValmeZo
                 return;
             }
 
-            string sql = "QSOStart = '" + dateTimeStart.ToString("yyyy-MM-dd HH:mm:ss") + "', QSOEnd = '" + dateTimeEnd.ToString("yyyy-MM-dd HH:mm:ss") + "', QSOFrequency = " + qsoFrq.ToString("####0.0####", CultureInfo.CreateSpecificCulture("en-US")) + ", QSOBand = '" + EscapeSql(band) + "', QSOMode = '" + EscapeSql(mode) + "', QSOCall = '" + EscapeSql(TxtCallSign.Text) + "', QSOName = '" + EscapeSql(TxtName.Text) + "', QSO_RST_Sent = '" + EscapeSql(TxtRSTsent.Text) + "', QSO_RST_Received = '" + EscapeSql(TxtRSTreceived.Text) + "', QSO_DOK = '" + EscapeSql(TxtDOK.Text) + "', QSO_Distr = '" + EscapeSql(TxtDistrikt.Text) + "', QSO_CQ = '" + qsoCQ.ToString() + "', QSO_ITU = '" + qsoITU.ToString() + "', QSO_IOTA = '" + EscapeSql(TxtIOTA.Text) + "', QSO_SOTA = '" + EscapeSql(TxtSOTA.Text) + "', QSO_Locator = '" + EscapeSql(TxtLocator.Text) + "', QSOState = '" + EscapeSql(TxtState.Text) + "', QSO_QTH = '" + EscapeSql(TxtQTH.Text) + "', QSOCountry = '" + EscapeSql(country) + "', QSO_IsContact = " + qslISS.ToString() + ", QSO_IsSWL = " + swlISS.ToString() + ", QSO_Comment = '" + EscapeSql(TxtComment.Text) + "', QSO_QSLvia = '" + EscapeSql(TxtQSLvia.Text) + "', QSO_QSLManager = '" + EscapeSql(TxtQSLmanager.Text) + "', QSOModifiedBy = '" + EscapeSql(StaticData.UserName) + "', QSOModified = '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "'";
+            string sql = "QSOStart = '" + dateTimeStart.ToString("yyyy-MM-dd HH:mm:ss") + "', QSOEnd = '" + dateTimeEnd.ToString("yyyy-MM-dd HH:mm:ss") + "', QSOFrequency = " + qsoFrq.ToString("####0.0####", CultureInfo.CreateSpecificCulture("en-US")) + ", QSOBand = '" + EscapeSql(band) + "', QSOMode = '" + EscapeSql(mode) + "', QSOCall = '" + EscapeSql(TxtCallSign.Text) + "', QSOName = '" + EscapeSql(TxtName.Text) + "', QSO_RST_Sent = '" + EscapeSql(TxtRSTsent.Text) + "', QSO_RST_Received = '" + EscapeSql(TxtRSTreceived.Text) + "', QSO_DOK = '" + EscapeSql(TxtDOK.Text) + "', QSO_Distr = '" + EscapeSql(TxtDistrikt.Text) + "', QSO_CQ = '" + qsoCQ.ToString() + "', QSO_ITU = '" + qsoITU.ToString() + "', QSO_IOTA = '" + EscapeSql(TxtIOTA.Text) + "', QSO_SOTA = '" + EscapeSql(TxtSOTA.Text) + "', QSO_Locator = '" + EscapeSql(TxtLocator.Text) + "', QSOState = '" + EscapeSql(TxtState.Text) + "', QSO_QTH = '" + EscapeSql(TxtQTH.Text) + "', QSOCountry = '" + EscapeSql(country) + "', QSO_IsContact = " + isContact.ToString() + ", QSO_IsSWL = " + isSWL.ToString() + ", QSO_Comment = '" + EscapeSql(TxtComment.Text) + "', QSO_QSLvia = '" + EscapeSql(TxtQSLvia.Text) + "', QSO_QSLManager = '" + EscapeSql(TxtQSLmanager.Text) + "', QSOModifiedBy = '" + EscapeSql(StaticData.UserName) + "', QSOModified = '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "'";
 
             if (!gotError)
             {
@@ -1518,7 +1516,7 @@ namespace ValmeZo
             DeactivateQSOfields();
         }
         #endregion
-        #region XYZ button clear fields
+        #region button clear fields
         private void BtnClearFields_Click(object sender, RoutedEventArgs e)
         {
             isEdited = false;
@@ -1565,7 +1563,7 @@ namespace ValmeZo
             TxtCallSign.Focus();
         }
         #endregion
-        #region XYZ log
+        #region log
         #region Log Viewer starten
         private void MnuLogViewer_Click(object sender, RoutedEventArgs e)
         {
@@ -1734,7 +1732,7 @@ namespace ValmeZo
         }
         #endregion
         #endregion
-        #region XYZ Userrole and Settings Users
+        #region Userrole and Settings Users
         private void MnuSettingsUsers_Click(object sender, RoutedEventArgs e)
         {
             Settings.Settings_User settings_User = new Settings.Settings_User();
@@ -1772,7 +1770,7 @@ namespace ValmeZo
             }
         }
         #endregion
-        #region XYZ Keyboard MainWindow
+        #region Keyboard MainWindow
         private void MainWindow1_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             //altes hotkey "L" replaced durch STRG und L
@@ -1795,7 +1793,7 @@ namespace ValmeZo
             }
         }
         #endregion
-        #region XYZ Export Data
+        #region Export Data
         private void MnuDataExport_Click(object sender, RoutedEventArgs e)
         {
             Export.DataExportWindow dew = new Export.DataExportWindow();
@@ -1803,7 +1801,7 @@ namespace ValmeZo
             dew.Show();
         }
         #endregion
-        #region XYZ Textbox QSO-Eingabe
+        #region Textbox QSO-Eingabe
         private void TxtFrequency_TextChanged(object sender, TextChangedEventArgs e)
         {
 
@@ -2431,7 +2429,7 @@ namespace ValmeZo
         }
 
         #endregion
-        #region XZY Settings HAM
+        #region Settings HAM
         private void MnuSettingsHAM_Click(object sender, RoutedEventArgs e)
         {
             Settings.Settings_HAM sHAM = new Settings.Settings_HAM();
@@ -2439,14 +2437,14 @@ namespace ValmeZo
             sHAM.Show();
         }
         #endregion
-        #region XYZ hamQTH button
+        #region TabQSO loaded
         private void TabQSO_Loaded(object sender, RoutedEventArgs e)
         {
             SelectPresetBand();
             SelectPresetMode();
         }
-        #endregion XYZ
-        #region XYZ BtnHam
+        #endregion
+        #region BtnHam
         private void BtnHamQTH_Click(object sender, RoutedEventArgs e)
         {
             if (string.IsNullOrEmpty(StaticData.hamQTHuser) || string.IsNullOrEmpty(StaticData.hamQTHpw.ToString()))
@@ -2524,7 +2522,7 @@ namespace ValmeZo
             StbUser.Content = "\tUser: " + StaticData.UserName;
         }
         #endregion
-        #region XYZ ADIF import
+        #region ADIF import
         private async void mnuImportADIF_Click(object sender, RoutedEventArgs e)
         {
             bool hasTimeOff = false;
@@ -2818,14 +2816,12 @@ namespace ValmeZo
                 if (string.IsNullOrEmpty(keys))
                 {
                     keys = item.Key;
-                    bool par = item.Value;
-                    values = par.ToString();
+                    values = item.Value.ToString();
                 }
                 else
                 {
                     keys = keys + ", " + item.Key;
-                    bool par = item.Value;
-                    values = values + ", " + par.ToString();
+                    values = values + ", " + item.Value.ToString();
                 }
             }
             gotError = false;
@@ -2834,7 +2830,7 @@ namespace ValmeZo
         }
 
         #endregion
-        #region XYZ Delete selected QSO/s
+        #region Delete selected QSO/s
         private void CtxDeleteQSO_Click(object sender, RoutedEventArgs e)
         {
             var dg = GrdListGridView;
@@ -2942,7 +2938,7 @@ namespace ValmeZo
             }
         }
         #endregion
-        #region XYZ Show selected QSO
+        #region Show selected QSO
         private void CtxViewQSO_Click(object sender, RoutedEventArgs e)
         {
             DataGridCell cell = GrdListGridView.Columns[0].GetCellContent(GrdListGridView.SelectedItem)?.Parent as DataGridCell;
@@ -2954,7 +2950,7 @@ namespace ValmeZo
             }
         }
         #endregion
-        #region XYZ prev/next
+        #region prev/next
         private void BtnPreviousQSO_Click(object sender, RoutedEventArgs e)
         {
             if (CmbSelectQSO.SelectedIndex == -1 || CmbSelectQSO.SelectedIndex == 0)
@@ -2979,7 +2975,7 @@ namespace ValmeZo
             }
         }
         #endregion
-        #region XYZ websites
+        #region websites
         private void MnuWebRX_Click(object sender, RoutedEventArgs e)
         {
             try
