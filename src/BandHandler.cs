@@ -34,11 +34,11 @@ namespace ValmeZo
 				{
 					DB.reader = DB.cmd.ExecuteReader();
 				}
-				catch (Exception CS1002ex)
+				catch (Exception ex)
 				{
 					string errorCode = "#Band001";
-					MessageBox.Show(CS1002ex.Message + DB.errorMessagePleaseContactSupport + errorCode, "Error reading database (" + errorCode + ")", MessageBoxButton.OK, MessageBoxImage.Error);
-					Log.Write(Log.Level.Error, CS1002ex.Message, CS1002ex.ToString());
+					MessageBox.Show(ex.Message + DB.errorMessagePleaseContactSupport + errorCode, "Error reading database (" + errorCode + ")", MessageBoxButton.OK, MessageBoxImage.Error);
+					Log.Write(Log.Level.Error, ex.Message, ex.ToString());
 					return;
 				}
 				while (DB.reader.Read())
@@ -96,11 +96,11 @@ namespace ValmeZo
 				{
 					DB.mySQLreader = DB.mySQLcmd.ExecuteReader();
 				}
-				catch (Exception CS1002ex)
+				catch (Exception ex)
 				{
 					string errorCode = "#Band003";
-					MessageBox.Show(CS1002ex.Message + DB.errorMessagePleaseContactSupport + errorCode, "Error reading database (" + errorCode + ")", MessageBoxButton.OK, MessageBoxImage.Error);
-					Log.Write(Log.Level.Error, CS1002ex.Message, CS1002ex.ToString());
+					MessageBox.Show(ex.Message + DB.errorMessagePleaseContactSupport + errorCode, "Error reading database (" + errorCode + ")", MessageBoxButton.OK, MessageBoxImage.Error);
+					Log.Write(Log.Level.Error, ex.Message, ex.ToString());
 					return;
 				}
 				while (DB.mySQLreader.Read())

@@ -16,9 +16,9 @@ namespace ValmeZo.GetExternalData
         public static ArrayList infolist = new ArrayList();
         public static Dictionary<string, string> HamQTHdata = new Dictionary<string, string>();
 
-        public static Thread GetSessionID(string OwnCallSign, string OwnPasssword)
+        public static Thread GetSessionID(string OwnCallSign, string OwnPassword)
         {
-            string url = "https://www.hamqth.com/xml.php?u=" + OwnCallSign + "&p=" + OwnPasssword;
+            string url = "https://www.hamqth.com/xml.php?u=" + OwnCallSign + "&p=" + OwnPassword;
             
             bool error = false;
 

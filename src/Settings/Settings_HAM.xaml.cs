@@ -381,8 +381,8 @@ namespace ValmeZo.Settings
         }
         private void BtnSaveHamQTHCredentials_Click(object sender, RoutedEventArgs e)
         {
-            string col_a = string.Empty;
-            string val_o = string.Empty;
+            string columns = string.Empty;
+            string values = string.Empty;
 
             StaticData.hamQTHuser = TxtHamQTHUserName.Text;
             StaticData.hamQTHpw = PwbHamQTHPassword.Password.ToString();
@@ -392,29 +392,29 @@ namespace ValmeZo.Settings
             DB.DataInsertStrings.Add("HamQTHuserPW", PwbHamQTHPassword.Password.ToString());
             foreach (KeyValuePair<string, string> pair in DB.DataInsertStrings)
             {
-                if (String.IsNullOrEmpty(col_a))
+                if (String.IsNullOrEmpty(columns))
                 {
-                    col_a = pair.Key;
-                    val_o = "'" + EscapeSqlValue(pair.Value) + "'";
+                    columns = pair.Key;
+                    values = "'" + EscapeSqlValue(pair.Value) + "'";
                 }
                 else
                 {
-                    col_a += ", " + pair.Key;
-                    val_o += ", '" + EscapeSqlValue(pair.Value) + "'";
+                    columns += ", " + pair.Key;
+                    values += ", '" + EscapeSqlValue(pair.Value) + "'";
                 }
             }
             string logtext = "HamQTH credentials for " + TxtHamQTHUserName.Text;
-            bool errorFree = false;
+            bool gotError = false;
             try
             {
-                DB.DataInsert("MyCallSign", col_a, val_o);
-                errorFree = MainWindow.gotError;
+                DB.DataInsert("MyCallSign", columns, values);
+                gotError = MainWindow.gotError;
             }
             catch (Exception)
             {
-                errorFree = true;
+                gotError = true;
             }
-            if (!errorFree)
+            if (!gotError)
             {                
                 Log.Write(Log.Level.Log, "New HamQTH credentials saved. " + logtext);
                 StbBandSettings.Content = "HamQTH credentials saved successfully :) ";

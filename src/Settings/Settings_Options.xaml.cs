@@ -313,10 +313,10 @@ namespace ValmeZo.Settings
 
         private void BtnSettingsDatabaseBrowseACCDBBackupLocation_Click(object sender, RoutedEventArgs e)
         {
-            var filePaths = new System.Windows.Forms.FolderBrowserDialog();
-            if (filePaths.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            var folderDialog = new System.Windows.Forms.FolderBrowserDialog();
+            if (folderDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                TxtSettingsDatabaseACCDBBackupLocation.Text = filePaths.SelectedPath;
+                TxtSettingsDatabaseACCDBBackupLocation.Text = folderDialog.SelectedPath;
             }
         }
 
