@@ -134,7 +134,7 @@ internal static class DB
               ex.Message + errorMessagePleaseContactSupport + myErrorCode,
               "Error reading table " + tableName + " (" + myErrorCode + ")",
               System.Windows.MessageBoxButton.OK,
-              System.Windows.MessageBoxImage.Hand);
+              System.Windows.MessageBoxImage.Error);
             Log.Write(Log.Level.Error, logExMessage, logExFulltext);
         }
     }
@@ -198,7 +198,7 @@ internal static class DB
               ex.Message + errorMessagePleaseContactSupport + myErrorCode,
               "Error reading table " + tableName + " (" + myErrorCode + ")",
               System.Windows.MessageBoxButton.OK,
-              System.Windows.MessageBoxImage.Hand);
+              System.Windows.MessageBoxImage.Error);
             Log.Write(Log.Level.Error, logExMessage, logExFulltext);
         }
     }
@@ -243,7 +243,7 @@ internal static class DB
                   ex.Message + errorMessagePleaseContactSupport + myErrorCode,
                   "Error reading table " + tableName + " (" + myErrorCode + ")",
                   System.Windows.MessageBoxButton.OK,
-                  System.Windows.MessageBoxImage.Hand);
+                  System.Windows.MessageBoxImage.Error);
                 Log.Write(Log.Level.Error, logExMessage, logExFulltext);
             }
 
@@ -256,7 +256,7 @@ internal static class DB
                   "\n" + "\n" +
                   ex.Message,
                   "DATABASE ERROR " + myErrorCode, System.Windows.MessageBoxButton.OK,
-                  System.Windows.MessageBoxImage.Hand);
+                  System.Windows.MessageBoxImage.Error);
                 System.Environment.Exit(1);
             }
         }
@@ -309,7 +309,7 @@ internal static class DB
               ex.Message + errorMessagePleaseContactSupport + myErrorCode,
               "Error reading table " + tableName + " (" + myErrorCode + ")",
               System.Windows.MessageBoxButton.OK,
-              System.Windows.MessageBoxImage.Hand);
+              System.Windows.MessageBoxImage.Error);
             Log.Write(Log.Level.Error, logExMessage, logExFulltext);
         }
     }
@@ -368,7 +368,7 @@ internal static class DB
               ex.Message + errorMessagePleaseContactSupport + myErrorCode,
               "Error reading table " + tableName + " (" + myErrorCode + ")",
               System.Windows.MessageBoxButton.OK,
-              System.Windows.MessageBoxImage.Hand);
+              System.Windows.MessageBoxImage.Error);
             Log.Write(Log.Level.Error, logExMessage, logExFulltext);
         }
     }
@@ -421,7 +421,7 @@ internal static class DB
               ex.Message + errorMessagePleaseContactSupport + myErrorCode,
               "Error reading table " + tableName + " (" + myErrorCode + ")",
               System.Windows.MessageBoxButton.OK,
-              System.Windows.MessageBoxImage.Hand);
+              System.Windows.MessageBoxImage.Error);
             Log.Write(Log.Level.Error, logExMessage, logExFulltext);
         }
     }
@@ -498,7 +498,7 @@ internal static class DB
                   myErrorCode,
                   "Error writing database (" + myErrorCode + ")",
                   System.Windows.MessageBoxButton.OK,
-                  System.Windows.MessageBoxImage.Hand);
+                  System.Windows.MessageBoxImage.Error);
                 Log.Write(Log.Level.Error, logExMessage, logExFulltext);
                 MainWindow.gotError = true;
             }
@@ -640,7 +640,7 @@ internal static class DB
                   ex.Message + errorMessagePleaseContactSupport + myErrorCode,
                   "Error reading database (" + myErrorCode + ")",
                   System.Windows.MessageBoxButton.OK,
-                  System.Windows.MessageBoxImage.Hand);
+                  System.Windows.MessageBoxImage.Error);
                 CloseReader();
                 CloseCon();
                 return;
@@ -720,7 +720,7 @@ internal static class DB
                   ex.Message + errorMessagePleaseContactSupport + myErrorCode,
                   "Error reading database (" + myErrorCode + ")",
                   System.Windows.MessageBoxButton.OK,
-                  System.Windows.MessageBoxImage.Hand);
+                  System.Windows.MessageBoxImage.Error);
                 CloseReader();
                 CloseCon();
                 return;
@@ -771,7 +771,7 @@ internal static class DB
                   ex.Message + errorMessagePleaseContactSupport + myErrorCode,
                   "Error reading database (" + myErrorCode + ")",
                   System.Windows.MessageBoxButton.OK,
-                  System.Windows.MessageBoxImage.Hand);
+                  System.Windows.MessageBoxImage.Error);
                 Log.Write(Log.Level.Error, ex.Message, ex.ToString());
                 return;
             }
@@ -1092,7 +1092,7 @@ internal static class DB
                       ex.Message + errorMessagePleaseContactSupport + myErrorCode,
                       "Error reading database (" + myErrorCode + ")",
                       System.Windows.MessageBoxButton.OK,
-                      System.Windows.MessageBoxImage.Hand);
+                      System.Windows.MessageBoxImage.Error);
                 }
             }
         }
@@ -1110,7 +1110,7 @@ internal static class DB
                   ex.Message + errorMessagePleaseContactSupport + myErrorCode,
                   "Error reading database (" + myErrorCode + ")",
                   System.Windows.MessageBoxButton.OK,
-                  System.Windows.MessageBoxImage.Hand);
+                  System.Windows.MessageBoxImage.Error);
                 Log.Write(Log.Level.Error, ex.Message, ex.ToString());
                 return;
             }
@@ -1431,7 +1431,7 @@ internal static class DB
                       ex.Message + errorMessagePleaseContactSupport + myErrorCode,
                       "Error reading database (" + myErrorCode + ")",
                       System.Windows.MessageBoxButton.OK,
-                      System.Windows.MessageBoxImage.Hand);
+                      System.Windows.MessageBoxImage.Error);
                 }
             }
         }
@@ -1478,7 +1478,7 @@ internal static class DB
               ex.Message + errorMessagePleaseContactSupport + myErrorCode,
               "Error reading database (" + myErrorCode + ")",
               System.Windows.MessageBoxButton.OK,
-              System.Windows.MessageBoxImage.Hand);
+              System.Windows.MessageBoxImage.Error);
         }
 
         CloseReader();
@@ -1526,7 +1526,7 @@ internal static class DB
               ex.Message + errorMessagePleaseContactSupport + myErrorCode,
               "Error reading database (" + myErrorCode + ")",
               System.Windows.MessageBoxButton.OK,
-              System.Windows.MessageBoxImage.Hand);
+              System.Windows.MessageBoxImage.Error);
         }
 
         CloseReader();
@@ -1574,7 +1574,7 @@ internal static class DB
               ex.Message + errorMessagePleaseContactSupport + myErrorCode,
               "Error reading database (" + myErrorCode + ")",
               System.Windows.MessageBoxButton.OK,
-              System.Windows.MessageBoxImage.Hand);
+              System.Windows.MessageBoxImage.Error);
         }
 
         CloseReader();
@@ -1625,7 +1625,7 @@ internal static class DB
               ex.Message + errorMessagePleaseContactSupport + myErrorCode,
               "Error reading database (" + myErrorCode + ")",
               System.Windows.MessageBoxButton.OK,
-              System.Windows.MessageBoxImage.Hand);
+              System.Windows.MessageBoxImage.Error);
         }
 
         CloseReader();
@@ -1673,7 +1673,7 @@ internal static class DB
               ex.Message + errorMessagePleaseContactSupport + myErrorCode,
               "Error reading database (" + myErrorCode + ")",
               System.Windows.MessageBoxButton.OK,
-              System.Windows.MessageBoxImage.Hand);
+              System.Windows.MessageBoxImage.Error);
         }
 
         CloseReader();
@@ -1724,7 +1724,7 @@ internal static class DB
               ex.Message + errorMessagePleaseContactSupport + myErrorCode,
               "Error reading database (" + myErrorCode + ")",
               System.Windows.MessageBoxButton.OK,
-              System.Windows.MessageBoxImage.Hand);
+              System.Windows.MessageBoxImage.Error);
         }
 
         CloseReader();
@@ -1758,9 +1758,7 @@ internal static class DB
                     {
                         UserLogin.Add(reader["UserName"] as string,
                                       reader["UserPW"] as string);
-                        string un = reader["UserName"] as string;
-                        string rn = reader["RoleName"] as string;
-                        weHaveAUser = new User(un, rn);
+                        weHaveAUser = new User(reader["UserName"] as string, reader["RoleName"] as string);
                     }
                 }
             }
@@ -1774,9 +1772,7 @@ internal static class DB
                     {
                         UserLogin.Add(mySQLreader["UserName"] as string,
                                       mySQLreader["UserPW"] as string);
-                        string un = mySQLreader["UserName"] as string;
-                        string rn = mySQLreader["RoleName"] as string;
-                        weHaveAUser = new User(un, rn);
+                        weHaveAUser = new User(mySQLreader["UserName"] as string, mySQLreader["RoleName"] as string);
                     }
                 }
             }
@@ -1792,7 +1788,7 @@ internal static class DB
               ex.Message + errorMessagePleaseContactSupport + myErrorCode,
               "Error reading database (" + myErrorCode + ")",
               System.Windows.MessageBoxButton.OK,
-              System.Windows.MessageBoxImage.Hand);
+              System.Windows.MessageBoxImage.Error);
             System.Windows.Application.Current.Shutdown();
         }
 

@@ -127,8 +127,8 @@ namespace ValmeZo
                     catch (System.Exception e)
                     {
                         string errorNumber = "#Mode002";
-                        string logExMessage = (string)((System.Reflection.MethodBase.GetCurrentMethod()?.ToString()) + " (" + errorNumber + "): " + e.Message.ToString());
-                        string logExFulltext = (string)((System.Reflection.MethodBase.GetCurrentMethod()?.ToString()) + " (" + errorNumber + "): " + e.ToString());
+                        string logExMessage = System.Reflection.MethodBase.GetCurrentMethod()?.ToString() + " (" + errorNumber + "): " + e.Message.ToString();
+                        string logExFulltext = System.Reflection.MethodBase.GetCurrentMethod()?.ToString() + " (" + errorNumber + "): " + e.ToString();
                         Log.Write(Log.Level.Error, logExMessage, logExFulltext);
                         MessageBox.Show(e.Message + DB.errorMessagePleaseContactSupport + errorNumber, "Error reading database (" + errorNumber + ")", MessageBoxButton.OK, MessageBoxImage.Error);
                     }
@@ -245,8 +245,8 @@ namespace ValmeZo
                     catch (System.Exception e)
                     {
                         string errorNumber = "#Mode004";
-                        logExMessage = (string)((System.Reflection.MethodBase.GetCurrentMethod()?.ToString()) + " (" + errorNumber + "): " + e.Message.ToString());
-                        logExFulltext = (string)((System.Reflection.MethodBase.GetCurrentMethod()?.ToString()) + " (" + errorNumber + "): " + e.ToString());
+                        logExMessage = System.Reflection.MethodBase.GetCurrentMethod()?.ToString() + " (" + errorNumber + "): " + e.Message.ToString();
+                        logExFulltext = System.Reflection.MethodBase.GetCurrentMethod()?.ToString() + " (" + errorNumber + "): " + e.ToString();
                         MessageBox.Show(e.Message + DB.errorMessagePleaseContactSupport + errorNumber, "Error reading database (" + errorNumber + ")", MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                 }
