@@ -77,6 +77,7 @@ namespace ValmeZo
 						string logExFulltext = MethodBase.GetCurrentMethod()?.ToString() + " (" + errorCode + "): " + ex.ToString();
 						Log.Write(Log.Level.Error, logExMessage, logExFulltext);
 						MessageBox.Show(ex.Message + DB.errorMessagePleaseContactSupport + errorCode, "Error reading database (" + errorCode + ")", MessageBoxButton.OK, MessageBoxImage.Error);
+						continue;
 					}
 					if (band.BandisActive == true)
 					{
@@ -142,8 +143,8 @@ namespace ValmeZo
 					catch (Exception ex)
 					{
 						string errorCode = "#Band004";
-						logExMessage = MethodBase.GetCurrentMethod()?.ToString() + " (" + errorCode + "): " + ex.Message.ToString();
-						logExFulltext = MethodBase.GetCurrentMethod()?.ToString() + " (" + errorCode + "): " + ex.ToString();
+						logExMessage += MethodBase.GetCurrentMethod()?.ToString() + " (" + errorCode + "): " + ex.Message.ToString() + "\n";
+						logExFulltext += MethodBase.GetCurrentMethod()?.ToString() + " (" + errorCode + "): " + ex.ToString() + "\n";
 						MessageBox.Show(ex.Message + DB.errorMessagePleaseContactSupport + errorCode, "Error reading database (" + errorCode + ")", MessageBoxButton.OK, MessageBoxImage.Error);
 					}
 				} // while Read

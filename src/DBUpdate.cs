@@ -107,6 +107,7 @@ namespace ValmeZo
 
                 if (reqColumns.Count <= 0)
                 {
+                    StaticData.ActualDBversion = 1;
                     return;
                 }
                 CheckColumnsAlreadyExisting("Article");
@@ -429,6 +430,10 @@ namespace ValmeZo
 
         private static void AddAlterTableString(string table)
         {
+            if (string.IsNullOrEmpty(reqString))
+            {
+                return;
+            }
             if (StaticData.DBType == "MSAccess")
             {
                 //ALTER TABLE i ADD COLUMN SPC BYTE, Seg LONG;

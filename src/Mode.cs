@@ -55,7 +55,7 @@ namespace ValmeZo
                         if (DB.reader["ID"] != DBNull.Value) { mode.ModeID = Convert.ToInt64(DB.reader["ID"]); } else { mode.ModeID = 0; };
                         if (DB.reader["Mode"] != DBNull.Value) { mode.ModeName = Convert.ToString(DB.reader["Mode"]); } else { mode.ModeName = string.Empty; };
                         if (DB.reader["ModeIsActive"] != DBNull.Value) { mode.ModeIsActive = Convert.ToBoolean(DB.reader["ModeIsActive"]); } else { mode.ModeIsActive = true; };
-                        if (DB.reader["ModeIsPreSelected"] != DBNull.Value) { mode.ModeIsPreSelected = Convert.ToBoolean(DB.reader["ModeIsPreSelected"]); } else { mode.ModeIsPreSelected = true; };                       
+                        if (DB.reader["ModeIsPreSelected"] != DBNull.Value) { mode.ModeIsPreSelected = Convert.ToBoolean(DB.reader["ModeIsPreSelected"]); } else { mode.ModeIsPreSelected = false; };                       
                     }
                     catch (Exception ex)
                     {
@@ -66,6 +66,7 @@ namespace ValmeZo
                         System.Windows.MessageBox.Show(ex.Message + DB.errorMessagePleaseContactSupport + errNum,
                             "Error reading database (" + errNum + ")",
                             MessageBoxButton.OK, MessageBoxImage.Error);
+                        continue;
                     };
 
                     if (mode.ModeIsActive)
@@ -110,8 +111,8 @@ namespace ValmeZo
                     catch (Exception ex)
                     {
                         string errNum = "#Mode004";
-                        logExMessage = MethodBase.GetCurrentMethod()?.ToString() + " (" + errNum + "): " + ex.Message.ToString();
-                        logExFulltext = MethodBase.GetCurrentMethod()?.ToString() + " (" + errNum + "): " + ex.ToString();
+                        logExMessage += MethodBase.GetCurrentMethod()?.ToString() + " (" + errNum + "): " + ex.Message.ToString() + "\n";
+                        logExFulltext += MethodBase.GetCurrentMethod()?.ToString() + " (" + errNum + "): " + ex.ToString() + "\n";
                         System.Windows.MessageBox.Show(ex.Message + DB.errorMessagePleaseContactSupport + errNum,
                             "Error reading database (" + errNum + ")",
                             MessageBoxButton.OK, MessageBoxImage.Error);

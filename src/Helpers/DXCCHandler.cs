@@ -245,8 +245,8 @@ namespace ValmeZo
                     catch (System.Exception e)
                     {
                         string errorNumber = "#Mode004";
-                        logExMessage = System.Reflection.MethodBase.GetCurrentMethod()?.ToString() + " (" + errorNumber + "): " + e.Message.ToString();
-                        logExFulltext = System.Reflection.MethodBase.GetCurrentMethod()?.ToString() + " (" + errorNumber + "): " + e.ToString();
+                        logExMessage += System.Reflection.MethodBase.GetCurrentMethod()?.ToString() + " (" + errorNumber + "): " + e.Message.ToString() + "\n";
+                        logExFulltext += System.Reflection.MethodBase.GetCurrentMethod()?.ToString() + " (" + errorNumber + "): " + e.ToString() + "\n";
                         MessageBox.Show(e.Message + DB.errorMessagePleaseContactSupport + errorNumber, "Error reading database (" + errorNumber + ")", MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                 }

@@ -21,13 +21,13 @@ namespace ValmeZo
             {
                 ServicePointManager.Expect100Continue = true;
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                client.Encoding = Encoding.UTF7;
+                client.Encoding = Encoding.UTF8;
                 string userAgentVersion = StaticData.programVersion;
                 client.Headers[HttpRequestHeader.UserAgent] = ("ValmeZo/" + userAgentVersion);
                 try
                 {
                     byte[] buf = client.DownloadData(url);
-                    WriteFileFromWWWtoDisk(Regex.Replace(Encoding.UTF7.GetString(buf), @"<[^>]+>|&nbsp;", "").Trim());
+                    WriteFileFromWWWtoDisk(Regex.Replace(Encoding.UTF8.GetString(buf), @"<[^>]+>|&nbsp;", "").Trim());
                 }
                 catch (WebException webEx)
                 {
@@ -57,7 +57,7 @@ namespace ValmeZo
 
                 // read the update file
                 FileInfo fil = new System.IO.FileInfo("DXCC_update.txt");
-                StreamReader fileRead = fil.OpenText();
+                using StreamReader fileRead = fil.OpenText();
                 string line;
                 while ((line = fileRead.ReadLine()) != null)
                 {
