@@ -60,6 +60,7 @@ namespace ValmeZo
         {
             if (!StaticData.ignoreUserLogin)
             {
+                userFound = false;
                 foreach (KeyValuePair<string, string> userLogin in DB.UserLogin)
                 {
                     if (TxtUserName.Text == userLogin.Key && pwCount < 3)

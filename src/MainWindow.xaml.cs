@@ -2178,6 +2178,10 @@ namespace ValmeZo
                 previousQSOexists = false;
                 besuch = 0;
             }
+            else
+            {
+                InfoBox.Clear();
+            }
         }
 
         private void TxtRSTsent_GotFocus(object sender, RoutedEventArgs e)
@@ -2253,7 +2257,7 @@ namespace ValmeZo
 
                 if (!string.IsNullOrEmpty(p1Long) && p1Long.ToCharArray().All(c => char.IsLetter(c)))
                 {
-                    containsError = false;
+                    //NOP
                 }
                 else
                 {
@@ -2262,7 +2266,7 @@ namespace ValmeZo
 
                 if (!string.IsNullOrEmpty(p2Long) && p2Long.ToCharArray().All(c => char.IsDigit(c)))
                 {
-                    containsError = false;
+                    //NOP
                 }
                 else
                 {
@@ -2271,13 +2275,13 @@ namespace ValmeZo
 
                 if (!string.IsNullOrEmpty(p3Long) && p3Long.ToCharArray().All(c => char.IsLetter(c)))
                 {
-                    containsError = false;
+                    //NOP
                 }
                 else if (!string.IsNullOrEmpty(p3Long) && p3Long.ToCharArray().Any(c => char.IsDigit(c)))
                 {
                     if (p3Long.Length == 2)
                     {
-                        containsError = false;
+                        //NOP
                     }
                     else
                     {
@@ -2290,7 +2294,7 @@ namespace ValmeZo
                 {
                     if (p7Long.Length == 2)
                     {
-                        containsError = false;
+                        //NOP
                     }
                     else
                     {

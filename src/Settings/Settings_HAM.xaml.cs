@@ -206,7 +206,6 @@ namespace ValmeZo.Settings
             PrepareToSaveModeChanges();
             try
             {
-                MessageBox.Show(dbUpdateString, "ID: " + dbUpdateID.ToString());
                 DB.DataUpdate("Modes", dbUpdateString, "ID = " + dbUpdateID.ToString());
                 DB.CloseCon();
                 logShortText = "Mode DB ID " + dbUpdateID.ToString() + "(" + TxtSetModeName.Text + ") changed by " + StaticData.UserName + ".";

@@ -208,6 +208,7 @@ namespace ValmeZo.Settings
             {
                 MessageBox.Show(exception.ToString(), MethodBase.GetCurrentMethod().ToString(), MessageBoxButton.OK,
                     MessageBoxImage.Error);
+                return;
             }
 
             MessageBox.Show("Changes saved.\nThe application is now going to restart!",

@@ -114,7 +114,7 @@ namespace ValmeZo.Settings
             {
                 if(CheckIntegrity())
                 {
-                    return;
+                    BtnCreateNewUser_Click(sender, e);
                 }
                     
             }
@@ -534,12 +534,12 @@ namespace ValmeZo.Settings
             if (ChkIgnoreUserLogin.IsChecked == true)
             {
                 StaticData.ignoreUserLogin = true ;
+                logText = "User & credentials DEACTIVATED by user " + StaticData.UserName;
 
                 StaticData.UserName = "System";
                 StaticData.UserRole = "Admin";
 
                 DB.DataUpdate("System", "IgnoreUserLogin = true");
-                logText = "User & credentials DEACTIVATED by user " + StaticData.UserName;
             }
             else if(ChkIgnoreUserLogin.IsChecked == false)
             {
