@@ -78,7 +78,6 @@ namespace ValmeZo
 
                     newDXCCdic.Add(newDXCC.DXCC_Prefix, newDXCC);
                 }
-                fileRead.Dispose();
             }
             catch (Exception ex)
             {
